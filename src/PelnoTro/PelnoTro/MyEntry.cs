@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace PelnoTro
+{
+    public class MyEntry : Entry
+    {
+    }
+}

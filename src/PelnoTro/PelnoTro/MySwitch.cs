@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace PelnoTro
+{
+    public class MySwitch : Switch
+    {
+    }
+}
