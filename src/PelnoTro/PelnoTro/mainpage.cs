@@ -58,7 +58,7 @@ namespace PelnoTro
         {
             if (client.BaseAddress == null)
             {
-                client.BaseAddress = new Uri("http://203.0.113.10/");
+                client.BaseAddress = new Uri(App.api_url);
                 client.Timeout = TimeSpan.FromSeconds(17);
             }
             client.DefaultRequestHeaders.Accept.Clear();
