@@ -14,12 +14,18 @@ User user(HttpRequest r)
     return auth.StartsWith("Bearer ") && tokens.TryGetValue(auth[7..], out var u) ? u : null;
 }
 
+// The review last given to a user: each plate's characters ("1"), then its state ("2")
+(string id, string answer, string review_id, string review_type) open(User u)
+{
+    var (id, chars, state) = plates[u.at / 2];
+    return u.at % 2 == 0 ? (id, chars, "1", "chars") : (id, state, "2", "state");
+}
+
 object review(User u, HttpRequest r)
 {
-    var (id, _, _) = plates[u.at / 2];
-    bool chars = u.at % 2 == 0;
-    return new { error = "0", error_text = "", review = $"{r.Scheme}://{r.Host}/plates/{id}.png",
-        review_type = chars ? "chars" : "state", review_id = chars ? "1" : "2", review_id_id = id,
+    var o = open(u);
+    return new { error = "0", error_text = "", review = $"{r.Scheme}://{r.Host}/plates/{o.id}.png",
+        review_type = o.review_type, review_id = o.review_id, review_id_id = o.id,
         stats_total_chars = u.chars.ToString(), stats_total_states = u.states.ToString(),
         stats_review_score = (u.chars + u.states == 0 ? 0 : 100 * u.right / (u.chars + u.states)).ToString() };
 }
@@ -57,12 +63,12 @@ app.MapPost("/api/v1/review_submit", (Review a, HttpRequest r) =>
     {
         var u = user(r);
         if (u == null) return error("2", "Please log in");
-        var (id, chars, state) = plates[Math.Max(u.at, 0) / 2];
-        bool is_chars = u.at % 2 == 0;
-        if (u.at < 0 || a.review_id != (is_chars ? "1" : "2") || a.review_id_id != id || a.review_type != (is_chars ? "chars" : "state"))
-            return error("3", "Not the open review");
-        if (is_chars) u.chars++; else u.states++;
-        if (plain(a.answer) == plain(is_chars ? chars : state)) u.right++;
+        var stale = error("3", "Not the open review");
+        if (u.at < 0) return stale;
+        var o = open(u);
+        if (a.review_id != o.review_id || a.review_id_id != o.id || a.review_type != o.review_type) return stale;
+        if (o.review_id == "1") u.chars++; else u.states++;
+        if (plain(a.answer) == plain(o.answer)) u.right++;
         return next(u, r);
     }
 });
