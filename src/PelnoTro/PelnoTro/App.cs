@@ -11,7 +11,7 @@ namespace PelnoTro
 	public class App : Application
 	{
         public static string jwt_token { get; set; }
-        public static string api_url { get; set; } = "http://203.0.113.10/";
+        public static string api_url { get; set; } = "https://203.0.113.10/";
         public App()
 		{
             jwt_token = "";
